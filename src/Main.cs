@@ -83,6 +83,7 @@ namespace ServerWatcher
         private void Exit()
         {
             WatchStop();
+            notifyWatcher.Visible = false;
             Application.ExitThread();
             Environment.Exit(0);
             Application.Exit();
@@ -133,6 +134,8 @@ namespace ServerWatcher
             // Only name, directory-name, size and security changes are reported. A write that
             // leaves the size unchanged raises no Changed event.
             watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName | NotifyFilters.Size | NotifyFilters.Security;
+            // 事件交给窗体线程处理，托盘气泡提示不能在线程池线程上显示
+            watcher.SynchronizingObject = this;
             // The watcher is registered before it starts raising events, so WatchStop can always
             // reach it to disable and dispose it.
             watcherCollection.Add(watcher);
@@ -248,8 +251,7 @@ namespace ServerWatcher
         /// <param name="msg"></param>
         private void RecordsToRichBoxList(string msg)
         {
-            // Watcher events arrive on worker threads, so the append is marshalled to the thread
-            // that owns rtbList.
+            // An append from another thread is marshalled to the thread that owns rtbList.
             if (rtbList.InvokeRequired)
             {
                 AddEvent a = new AddEvent(RecordsToRichBoxList);
@@ -347,6 +349,11 @@ namespace ServerWatcher
             EnableSet(btnPause, true);
             ProgressMove(0);
 
+            // 先取消上次查杀时的订阅，以免再次查杀时每个结果重复记录
+            JSCom.Killing -= new JSCom.KillingEvent(JSCom_Killing);
+            JSCom.KillingFund -= new JSCom.KillingFundEvent(JSCom_KillingFund);
+            JSCom.BeginKilling -= new JSCom.KillingDoneEvent(JSCom_BeginKilling);
+            JSCom.KillingDone -= new JSCom.KillingDoneEvent(JSCom_KillingDone);
             JSCom.Killing += new JSCom.KillingEvent(JSCom_Killing);
             JSCom.KillingFund += new JSCom.KillingFundEvent(JSCom_KillingFund);
             JSCom.BeginKilling += new JSCom.KillingDoneEvent(JSCom_BeginKilling);
