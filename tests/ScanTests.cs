@@ -13,7 +13,7 @@ namespace ServerWatcher.Tests
     /// </summary>
     public class ScanTests
     {
-        private const string PhpShell = "<?php @eval($_POST['cmd']); ?>";
+        internal const string PhpShell = "<?php @eval($_POST['cmd']); ?>";
         private const string AspShell = "<% execute request(\"cmd\") %>";
 
         /// <summary>

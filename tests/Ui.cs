@@ -191,9 +191,7 @@ namespace ServerWatcher.Tests
         /// </summary>
         public static int Main(string[] args)
         {
-            Main main = new Main();
-            main.Show();
-            Application.DoEvents();
+            Main main = ShowMain();
             JSCom.ClosingToNotify = false;
             if (args[0] == "menu")
             {

@@ -10,7 +10,7 @@ namespace ServerWatcher.Tests
     /// </summary>
     public class WatchTests
     {
-        private const string PhpShell = "<?php @eval($_POST['cmd']); ?>";
+        private const string PhpShell = ScanTests.PhpShell;
 
         private static ToolStripItem WatchMenu(Main main)
         {
