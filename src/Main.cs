@@ -233,6 +233,7 @@ namespace ServerWatcher
                         watcher.EnableRaisingEvents = false;
                         watcher.Dispose();
                     }
+                    watcherCollection.Clear();
                 }
                 // 关闭并释放资源
                 if (watcherThreadCollection != null)

@@ -66,6 +66,14 @@ namespace ServerWatcher.Tests
                     string later = Ui.Write(site, "later.php", "<?php ?>");
                     Ui.Pump(() => false, 2);
                     Assert.DoesNotContain(later, log.Text);
+
+                    // 第二轮开始、停止之后同样不再记录
+                    WatchMenu(main).PerformClick();
+                    Assert.True(Ui.Pump(() => main.watcherCollection.Count(w => w.EnableRaisingEvents) == 2));
+                    WatchMenu(main).PerformClick();
+                    string again = Ui.Write(site, "again.php", "<?php ?>");
+                    Ui.Pump(() => false, 2);
+                    Assert.DoesNotContain(again, log.Text);
                 }
                 finally
                 {
