@@ -45,7 +45,12 @@ namespace ServerWatcher
                     {
                         return;
                     }
-                    string content = File.ReadAllText(filePath, Encoding.Default);
+                    // 文件可能仍被写入程序打开，按共享读写方式读取
+                    string content;
+                    using (StreamReader reader = new StreamReader(File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite), Encoding.Default))
+                    {
+                        content = reader.ReadToEnd();
+                    }
                     if (Features.IsMatch(content))
                     {
                         Write(logPath + "/Suspicious/", changeType + filePath);
@@ -66,7 +71,12 @@ namespace ServerWatcher
                 // path that no longer exists still gets one.
                 Write(logPath, changeType + filePath);
             }
-            catch { }
+            catch (Exception exp)
+            {
+                // 读不到文件（如被独占）时记下异常，监控日志照常记录
+                AddException("监控文件时，读取文件失败，文件路径：" + filePath + "，异常消息：" + exp.Message);
+                Write(JSCom.RootPath + "/watcherLog/", changeType + filePath);
+            }
         }
 
         /// <summary>

@@ -75,7 +75,7 @@ namespace ServerWatcher
             }
             else
             {
-                base.OnClosed(e);
+                base.OnClosing(e);
                 Exit();
             }
         }
@@ -138,7 +138,11 @@ namespace ServerWatcher
             watcher.SynchronizingObject = this;
             // The watcher is registered before it starts raising events, so WatchStop can always
             // reach it to disable and dispose it.
-            watcherCollection.Add(watcher);
+            // 每种文件类型各在一个线程上运行到这里，添加时加锁
+            lock (watcherCollection)
+            {
+                watcherCollection.Add(watcher);
+            }
             watcher.EnableRaisingEvents = true;
         }
 
@@ -273,9 +277,9 @@ namespace ServerWatcher
 
         private void toolContorlWatcher_Click(object sender, EventArgs e)
         {
-            // The menu item toggles on the started flag. The tray menu goes by watcherIsRun and
-            // item text instead, so the two paths keep separate state.
-            if (started)
+            // The menu item toggles on watcherIsRun, like the tray menu, so a watch started from
+            // either one is stopped here.
+            if (watcherIsRun)
             {
                 SetStop();
                 WatchStop();
@@ -1201,7 +1205,8 @@ namespace ServerWatcher
         void contextMenuForNotify_MouseClick(object sender, MouseEventArgs e)
         {
             ToolStripItem item = (ToolStripItem)contextMenuForNotify.GetItemAt(e.X, e.Y);
-            string menu = item.Text;
+            // 点在菜单边框等没有菜单项的地方时 item 为 null，什么也不做
+            string menu = item?.Text;
             // Dispatch is by the item's display text. The first item's text is switched between
             // "启动监控" and "停止监控" by WatchStart and WatchStop, so those strings must stay identical
             // to the cases here.

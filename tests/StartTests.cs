@@ -80,6 +80,17 @@ namespace ServerWatcher.Tests
                     Assert.False(JSCom.WatcherEvent_Deleted);
                     Assert.True(JSCom.AutoRemove);
                     Assert.Equal(quarantine + Path.DirectorySeparatorChar, JSCom.AutoRemovePath);
+
+                    // 不隔离时不必填写隔离目录，原来的目录保留
+                    ToolMenu(main, "选项(&O)").PerformClick();
+                    option = Application.OpenForms.OfType<Option>().Last();
+                    Application.DoEvents();
+                    Ui.Get<TextBox>(option, "txtRemovePath").Text = "";
+                    Ui.Get<RadioButton>(option, "rbFundToKill").Checked = true;
+                    Ui.Click(Ui.Get<Button>(option, "btnSave"));
+                    Assert.Equal(2, Ui.Messages.Count(m => m == "设置成功"));
+                    Assert.Contains("AutoKill=1", File.ReadAllText(IniPath));
+                    Assert.Contains("AutoRemovePath=" + quarantine + Path.DirectorySeparatorChar, File.ReadAllText(IniPath));
                 });
             }
             finally
@@ -187,6 +198,12 @@ namespace ServerWatcher.Tests
                     main.Hide();
                     Ui.Raise(Log.notify, "OnDoubleClick", EventArgs.Empty);
                     Assert.True(main.Visible);
+
+                    // 点在菜单边框上，不是任何一项
+                    tray.Show(0, 0);
+                    Assert.Null(tray.GetItemAt(0, 0));
+                    Ui.Raise(tray, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                    tray.Close();
                 }
                 finally
                 {

@@ -74,6 +74,18 @@ namespace ServerWatcher.Tests
                     string again = Ui.Write(site, "again.php", "<?php ?>");
                     Ui.Pump(() => false, 2);
                     Assert.DoesNotContain(again, log.Text);
+
+                    // 从托盘开始后，主菜单的“停止监控”停止它，而不是再开一次
+                    ContextMenuStrip tray = Log.notify.ContextMenuStrip;
+                    tray.Show(0, 0);
+                    Ui.ClickMenu(tray, "启动监控");
+                    tray.Close();
+                    Assert.Equal("停止监控(&S)", WatchMenu(main).Text);
+                    WatchMenu(main).PerformClick();
+                    Assert.Empty(main.watcherCollection);
+                    string third = Ui.Write(site, "third.php", "<?php ?>");
+                    Ui.Pump(() => false, 2);
+                    Assert.DoesNotContain(third, log.Text);
                 }
                 finally
                 {
@@ -137,6 +149,18 @@ namespace ServerWatcher.Tests
             Assert.True(File.Exists(shell));
             Assert.Contains(shell, Ui.TodayLog("exception"));
             Assert.DoesNotContain(shell, Ui.TodayLog("killLog/Suspicious"));
+        }
+
+        [Fact]
+        public void SuspiciousFile_HeldOpenByItsWriterIsLoggedWithTheReadError()
+        {
+            string shell = Ui.Write(Ui.NewFolder(), "open.php", PhpShell);
+            using (new FileStream(shell, FileMode.Open, FileAccess.Write, FileShare.None))
+            {
+                Log.AddWatcherLog("created：", shell);
+            }
+            Assert.Contains(shell, Ui.TodayLog("exception"));
+            Assert.Contains(shell, Ui.TodayLog("watcherLog"));
         }
 
         [Fact]

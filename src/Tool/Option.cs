@@ -387,11 +387,13 @@ namespace ServerWatcher.Tool
 
         private void SetFolder(TextBox txtTarget)
         {
-            FolderBrowserDialog openFileDialog = new FolderBrowserDialog();
-            DialogResult dr = openFileDialog.ShowDialog();
-            if (dr == DialogResult.OK)
+            using (FolderBrowserDialog openFileDialog = new FolderBrowserDialog())
             {
-                txtTarget.Text = openFileDialog.SelectedPath;
+                DialogResult dr = openFileDialog.ShowDialog();
+                if (dr == DialogResult.OK)
+                {
+                    txtTarget.Text = openFileDialog.SelectedPath;
+                }
             }
         }
 
@@ -451,9 +453,9 @@ namespace ServerWatcher.Tool
             JSCom.WatcherEvent_Renamed = this.checkBoxRename.Checked;
             JSCom.WatcherEvent_Changed = this.checkBoxChangeSize.Checked;
 
-            // File type, event and action settings are already assigned by this point. An invalid
-            // quarantine folder returns without writing the ini, so those values stay in memory
-            // but are not saved.
+            // File type, event and action settings are already assigned by this point. When
+            // quarantine is chosen, an invalid quarantine folder returns without writing the ini, so
+            // those values stay in memory but are not saved. Otherwise the previous folder is kept.
             string arPath = this.txtRemovePath.Text;
             JSCom.AutoKill = this.rbFundToKill.Checked;
             JSCom.AutoRemove = this.rbFundToMove.Checked;
@@ -462,7 +464,7 @@ namespace ServerWatcher.Tool
             {
                 JSCom.AutoRemovePath = arPath;
             }
-            else
+            else if (JSCom.AutoRemove)
             {
                 JSCom.ShowMessage("设置的隔离路径不正确");
                 return;
