@@ -32,10 +32,9 @@ namespace ServerWatcher
         /// </summary>
         public static void AddWatcherLog(string changeType, string filePath)
         {
+            string logPath = JSCom.RootPath + "/watcherLog/";
             try
             {
-                string logPath = JSCom.RootPath + "/watcherLog/";
-
                 if (File.Exists(filePath))
                 {
                     FileInfo fileinfo = new FileInfo(filePath);
@@ -75,7 +74,7 @@ namespace ServerWatcher
             {
                 // 读不到文件（如被独占）时记下异常，监控日志照常记录
                 AddException("监控文件时，读取文件失败，文件路径：" + filePath + "，异常消息：" + exp.Message);
-                Write(JSCom.RootPath + "/watcherLog/", changeType + filePath);
+                Write(logPath, changeType + filePath);
             }
         }
 

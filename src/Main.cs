@@ -50,7 +50,6 @@ namespace ServerWatcher
         public List<Thread> watcherThreadCollection = new List<Thread>();
         public List<FileSystemWatcher> watcherCollection = new List<FileSystemWatcher>();
         public bool watcherIsRun = false;
-        bool started = false;
         private System.ComponentModel.IContainer components = null;
         public Main()
         {
@@ -293,12 +292,10 @@ namespace ServerWatcher
 
         private void SetStop()
         {
-            started = false;
             toolContorlWatcher.Text = "开始监控(&S)";
         }
         private void SetStart()
         {
-            started = true;
             toolContorlWatcher.Text = "停止监控(&S)";
         }
         #endregion
