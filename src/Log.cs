@@ -108,17 +108,16 @@ namespace ServerWatcher
 
         private static void MoveFile(string filePath)
         {
-            string path = filePath;
             try
             {
-                File.Move(path, JSCom.AutoRemovePath + JSCom.NowTime("yyyyMMddHHmmss") + "@-" + path.Replace(":", "@@").Replace("\\", "@_").Replace("/", "@_"));
+                File.Move(filePath, JSCom.AutoRemovePath + JSCom.NowTime("yyyyMMddHHmmss") + "@-" + filePath.Replace(":", "@@").Replace("\\", "@_").Replace("/", "@_"));
                 // Logged only after the move succeeds; a failed move goes to the exception log
                 // instead.
-                KillingAndSuspicious(path);
+                KillingAndSuspicious(filePath);
             }
             catch (Exception exp)
             {
-                AddException("监控文件时，自动隔离失败，文件路径：" + path + "，异常消息：" + exp.Message);
+                AddException("监控文件时，自动隔离失败，文件路径：" + filePath + "，异常消息：" + exp.Message);
             }
         }
 
