@@ -1201,7 +1201,7 @@ namespace ServerWatcher
 
         void contextMenuForNotify_MouseClick(object sender, MouseEventArgs e)
         {
-            ToolStripItem item = (ToolStripItem)contextMenuForNotify.GetItemAt(e.X, e.Y);
+            ToolStripItem item = contextMenuForNotify.GetItemAt(e.X, e.Y);
             // 点在菜单边框等没有菜单项的地方时 item 为 null，什么也不做
             string menu = item?.Text;
             // Dispatch is by the item's display text. The first item's text is switched between
@@ -1242,7 +1242,7 @@ namespace ServerWatcher
             if (e.Button == MouseButtons.Left)
             {
                 // GetItemAt returns null when the click lands outside any item.
-                ToolStripItem item = (ToolStripItem)contextMenuForListViewResult.GetItemAt(e.X, e.Y);
+                ToolStripItem item = contextMenuForListViewResult.GetItemAt(e.X, e.Y);
                 if (item != null)
                 {
                     string menu = item.Text;
