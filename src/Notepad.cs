@@ -73,8 +73,7 @@ namespace ServerWatcher
 
             try
             {
-                Icon icon = new Icon(JSCom.RootPath + "/images/ico/notepad.ico");
-                this.Icon = icon;
+                this.Icon = new Icon(JSCom.RootPath + "/images/ico/notepad.ico");
             }
             catch { }
 
