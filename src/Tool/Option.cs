@@ -387,12 +387,12 @@ namespace ServerWatcher.Tool
 
         private void SetFolder(TextBox txtTarget)
         {
-            using (FolderBrowserDialog openFileDialog = new FolderBrowserDialog())
+            using (FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog())
             {
-                DialogResult dr = openFileDialog.ShowDialog();
+                DialogResult dr = folderBrowserDialog.ShowDialog();
                 if (dr == DialogResult.OK)
                 {
-                    txtTarget.Text = openFileDialog.SelectedPath;
+                    txtTarget.Text = folderBrowserDialog.SelectedPath;
                 }
             }
         }
