@@ -66,16 +66,15 @@ namespace ServerWatcher
                         }
                     }
                 }
-                // Every existing file within the limit gets a normal log line, matched or not; a
-                // path that no longer exists still gets one.
-                Write(logPath, changeType + filePath);
             }
             catch (Exception exp)
             {
                 // 读不到文件（如被独占）时记下异常，监控日志照常记录
                 AddException("监控文件时，读取文件失败，文件路径：" + filePath + "，异常消息：" + exp.Message);
-                Write(logPath, changeType + filePath);
             }
+            // Every existing file within the limit gets a normal log line, matched, unreadable or
+            // not; a path that no longer exists still gets one.
+            Write(logPath, changeType + filePath);
         }
 
         /// <summary>
