@@ -278,14 +278,13 @@ namespace ServerWatcher
         {
             // The menu item toggles on watcherIsRun, like the tray menu, so a watch started from
             // either one is stopped here.
+            // WatchStart and WatchStop set the menu text themselves.
             if (watcherIsRun)
             {
-                SetStop();
                 WatchStop();
             }
             else
             {
-                SetStart();
                 WatchStart();
             }
         }
@@ -293,10 +292,6 @@ namespace ServerWatcher
         private void SetStop()
         {
             toolContorlWatcher.Text = "开始监控(&S)";
-        }
-        private void SetStart()
-        {
-            toolContorlWatcher.Text = "停止监控(&S)";
         }
         #endregion
 
