@@ -649,11 +649,13 @@ namespace ServerWatcher
         /// <param name="e"></param>
         private void btnBrowsePath_Click(object sender, EventArgs e)
         {
-            FolderBrowserDialog folder = new FolderBrowserDialog();
-            DialogResult result = folder.ShowDialog();
-            if (result == DialogResult.OK)
+            using (FolderBrowserDialog folder = new FolderBrowserDialog())
             {
-                txtCheckPath.Text = folder.SelectedPath;
+                DialogResult result = folder.ShowDialog();
+                if (result == DialogResult.OK)
+                {
+                    txtCheckPath.Text = folder.SelectedPath;
+                }
             }
         }
 
